@@ -146,15 +146,14 @@ namespace Verse
         public void Add(Window window) => Windows.Add(window);
 
         // Host side: picks an option of the topmost float menu by its label, runs it and closes the menu.
-        public bool Choose(string label)
+        public void Choose(string label)
         {
             var menu = Windows.OfType<FloatMenu>().LastOrDefault();
             var option = menu?.options.Find(o => o.Label == label);
             if (option == null)
-                return false;
+                return;
             Windows.Remove(menu);
             option.Chosen();
-            return true;
         }
     }
 

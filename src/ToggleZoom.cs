@@ -214,11 +214,11 @@ namespace ToggleZoom
             }
 
             // True only on the frame the binding is first pressed.
-            bool multigetMouseButtonFian = KeyBindingDefOfToggleZoom.ToggleZoom_Key.JustPressed;
+            bool keyBindingPressed = KeyBindingDefOfToggleZoom.ToggleZoom_Key.JustPressed;
             bool comboPressed = CheckExtraCombo();
 
             // Checking the inputs first means the state check runs only on frames with a press.
-            if (!multigetMouseButtonFian && !comboPressed)
+            if (!keyBindingPressed && !comboPressed)
                 return;
 
             if (!IsValidState())
